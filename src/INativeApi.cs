@@ -1,0 +1,5 @@
+namespace Zalbevan;
+
+public interface INativeApi
+{
+}

@@ -1,0 +1,6 @@
+namespace Zalbevan;
+
+public enum LogFileName
+{
+    ZalbevanServiceTool,
+}

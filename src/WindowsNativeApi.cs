@@ -1,0 +1,7 @@
+namespace Zalbevan.NativeService.NativeApi;
+
+using Zalbevan;
+
+public class WindowsNativeApi : INativeApi
+{
+}

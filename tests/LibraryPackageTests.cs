@@ -1,0 +1,88 @@
+namespace Zalbevan.Tests;
+
+using System;
+using System.IO;
+using System.Security.Cryptography;
+
+using Xunit;
+
+public class LibraryPackageTests : IDisposable
+{
+    private readonly String Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "sub")).Parent.FullName;
+    private readonly String KeyFile = Path.Combine(Tool.Folder, "LibraryPackageSigningKey.xml");
+
+    public LibraryPackageTests()
+    {
+        File.WriteAllText(Path.Combine(this.Folder, "b.txt"), "b");
+        File.WriteAllText(Path.Combine(this.Folder, "a.txt"), "a");
+        File.WriteAllText(Path.Combine(this.Folder, "sub", "c.txt"), "c");
+        Assert.Equal(0, Tool.Run("create-hash-file", this.Folder).Code);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(this.Folder, true);
+        File.Delete(this.KeyFile);
+    }
+
+    [Fact]
+    public void CreateHashFileListsEveryFile()
+    {
+        Assert.Equal(
+            new[]
+            {
+                "ca978112ca1bbdcafac231b39a23dc4da786eff8147c4e72b9807785afee48bb  a.txt",
+                "3e23e8160039594a33894f6564e1b1348bbd7a0088d42c4acb73eeaed59c009d  b.txt",
+                "2e7d2c03a9507ae265ecf5b5356885a53393a2029d241394997265a1a25aefc6  sub/c.txt",
+            },
+            File.ReadAllLines(Path.Combine(this.Folder, "LibraryPackage.sha256")));
+        Assert.Equal(0, Tool.Run("verify-hash-file", this.Folder).Code);
+    }
+
+    [Theory]
+    [InlineData("a.txt", "changed", "has another hash")]
+    [InlineData("b.txt", null, "is missing")]
+    [InlineData("new.txt", "added", "is not in the hash file")]
+    [InlineData("LibraryPackage.sha256", null, "is missing")]
+    public void VerifyHashFileFailsOnAnyDifference(String file, String content, String why)
+    {
+        var path = Path.Combine(this.Folder, file);
+        if (content == null)
+        {
+            File.Delete(path);
+        }
+        else
+        {
+            File.WriteAllText(path, content);
+        }
+
+        var result = Tool.Run("verify-hash-file", this.Folder);
+        Assert.Equal(2, result.Code);
+        Assert.Contains($"{file}' {why}", result.Log);
+    }
+
+    [Fact]
+    public void VerifyLibraryPackageChecksTheSignature()
+    {
+        using var key = new RSACryptoServiceProvider(2048);
+        using var otherKey = new RSACryptoServiceProvider(2048);
+        this.Sign(key);
+        Assert.Equal(2, Tool.Run("verify-library-package", this.Folder).Code);
+
+        File.WriteAllText(this.KeyFile, key.ToXmlString(false));
+        Assert.Equal(0, Tool.Run("verify-library-package", this.Folder).Code);
+
+        this.Sign(otherKey);
+        Assert.Equal(2, Tool.Run("verify-library-package", this.Folder).Code);
+
+        this.Sign(key);
+        File.WriteAllText(Path.Combine(this.Folder, "a.txt"), "changed");
+        Assert.Equal(2, Tool.Run("verify-library-package", this.Folder).Code);
+    }
+
+    private void Sign(RSA key)
+    {
+        var hashFile = File.ReadAllBytes(Path.Combine(this.Folder, "LibraryPackage.sha256"));
+        File.WriteAllBytes(Path.Combine(this.Folder, "LibraryPackage.sha256.sig"), key.SignData(hashFile, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+    }
+}
