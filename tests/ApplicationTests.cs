@@ -3,26 +3,19 @@ namespace Zalbevan.Tests;
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading.Tasks;
 
 using Microsoft.Win32;
 using Xunit;
-
-using Zalbevan.Service.ZalbevanServiceTool;
 
 public class ApplicationTests
 {
     [Fact]
     public void MissingOrUnknownCommandReturnsOne()
     {
-        foreach (var args in new[] { new String[0], new[] { "frobnicate" }, new[] { "frobnicate", "x" }, new[] { "a", "b", "c" } })
+        foreach (var command in new[] { "", "frobnicate", "frobnicate x", "a b c" })
         {
-            var result = Tool.Run(args);
-            Assert.Equal(1, result.Code);
-            Assert.Contains($"ZalbevanServiceTool Version {typeof(Program).Assembly.GetName().Version}", result.Log);
-            Assert.Contains($"ZalbevanServiceTool.exe {String.Join(" ", args)}".TrimEnd() + "'", result.Log);
-            Assert.Contains("ERROR Missing or invalid arguments", result.Log);
-            Assert.Contains("Returning 1", result.Log);
+            var log = Tool.Run(command, 1).Log;
+            Assert.Matches($@"ZalbevanServiceTool Version 1\.0\.0\.0\n.*\n.*\.exe ?{command}'\n.*ERROR Missing or invalid arguments\n.*Returning 1\n", log);
         }
     }
 
@@ -32,7 +25,7 @@ public class ApplicationTests
         var service = Process.Start(new ProcessStartInfo(Path.Combine(Tool.Folder, "ZalbevanService")) { UseShellExecute = false, RedirectStandardOutput = true });
         try
         {
-            Assert.Equal(2, Tool.Run("developer-mode", "maybe").Code);
+            Tool.Run("developer-mode maybe", 2);
             foreach (var (command, line) in new[]
             {
                 ("zalbevan://devices/open", "ExecuteUrl zalbevan://devices/open"),
@@ -47,7 +40,7 @@ public class ApplicationTests
                 ("developer-mode False", "SetDeveloperMode False"),
             })
             {
-                Assert.Equal(0, Tool.Run(command.Split(' ')).Code);
+                Tool.Run(command, 0);
                 Assert.Equal(line, service.StandardOutput.ReadLine());
             }
         }
@@ -57,32 +50,29 @@ public class ApplicationTests
             service.WaitForExit();
         }
 
-        var unanswered = Tool.Run("sleep");
-        Assert.Equal(2, unanswered.Code);
-        Assert.Contains("ERROR The Zalbevan service did not answer 'GoToSleep'", unanswered.Log);
+        Assert.Contains("ERROR The Zalbevan service did not answer 'GoToSleep'", Tool.Run("sleep", 2).Log);
     }
 
     [Fact]
     public void StartStopAndRestartTheServiceProcess()
     {
-        Assert.Equal(0, Tool.Run("start").Code);
-        var first = Assert.Single(Process.GetProcessesByName("ZalbevanService")).Id;
-        Assert.Equal(0, Tool.Run("sleep").Code);
-        Assert.Equal(0, Tool.Run("start").Code);
-        Assert.Equal(first, Assert.Single(Process.GetProcessesByName("ZalbevanService")).Id);
-        Assert.Equal(0, Tool.Run("restart").Code);
-        Assert.NotEqual(first, Assert.Single(Process.GetProcessesByName("ZalbevanService")).Id);
-        Assert.Equal(0, Tool.Run("stop").Code);
+        static Int32 ServiceId() => Assert.Single(Process.GetProcessesByName("ZalbevanService")).Id;
+        Tool.Run("start", 0);
+        var first = ServiceId();
+        Tool.Run("sleep", 0);
+        Tool.Run("start", 0);
+        Assert.Equal(first, ServiceId());
+        Tool.Run("restart", 0);
+        Assert.NotEqual(first, ServiceId());
+        Tool.Run("stop", 0);
         Assert.Empty(Process.GetProcessesByName("ZalbevanService"));
-        Assert.Equal(0, Tool.Run("stop").Code);
+        Tool.Run("stop", 0);
 
         var executable = Path.Combine(Tool.Folder, "ZalbevanService");
         File.Move(executable, executable + ".away");
         try
         {
-            var result = Tool.Run("start");
-            Assert.Equal(2, result.Code);
-            Assert.Contains($"ERROR The service executable '{executable}' is missing", result.Log);
+            Assert.Contains($"ERROR The service executable '{executable}' is missing", Tool.Run("start", 2).Log);
         }
         finally
         {
@@ -91,20 +81,18 @@ public class ApplicationTests
     }
 
     [Fact]
-    public async Task RegisterUnregisterAndNotifyTheShell()
+    public void RegisterUnregisterAndNotifyTheShell()
     {
-        Assert.Equal(0, Tool.Run("register").Code);
+        Tool.Run("register", 0);
         using (var command = Registry.CurrentUser.OpenSubKey(@"Software\Classes\zalbevan\shell\open\command"))
         {
             Assert.Equal($"\"{Tool.Folder}/ZalbevanServiceTool.exe\" \"%1\"", command.GetValue(""));
         }
 
-        Assert.Equal(0, Tool.Run("unregister").Code);
+        Tool.Run("unregister", 0);
         Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Classes\zalbevan"));
-        Assert.Equal(0, Tool.Run("unregister").Code);
+        Tool.Run("unregister", 0);
 
-        var shell = Tool.Run("shell");
-        Assert.Equal(0, shell.Code);
-        Assert.Contains("SHChangeNotify event 0x8000000 flags 0x0", await shell.Output);
+        Assert.Contains("SHChangeNotify event 0x8000000 flags 0x0", Tool.Run("shell", 0).Output.ReadToEnd());
     }
 }

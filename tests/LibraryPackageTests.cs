@@ -16,27 +16,13 @@ public class LibraryPackageTests : IDisposable
         File.WriteAllText(Path.Combine(this.Folder, "b.txt"), "b");
         File.WriteAllText(Path.Combine(this.Folder, "a.txt"), "a");
         File.WriteAllText(Path.Combine(this.Folder, "sub", "c.txt"), "c");
-        Assert.Equal(0, Tool.Run("create-hash-file", this.Folder).Code);
+        Tool.Run($"create-hash-file {this.Folder}", 0);
     }
 
     public void Dispose()
     {
         Directory.Delete(this.Folder, true);
         File.Delete(this.KeyFile);
-    }
-
-    [Fact]
-    public void CreateHashFileListsEveryFile()
-    {
-        Assert.Equal(
-            new[]
-            {
-                "ca978112ca1bbdcafac231b39a23dc4da786eff8147c4e72b9807785afee48bb  a.txt",
-                "3e23e8160039594a33894f6564e1b1348bbd7a0088d42c4acb73eeaed59c009d  b.txt",
-                "2e7d2c03a9507ae265ecf5b5356885a53393a2029d241394997265a1a25aefc6  sub/c.txt",
-            },
-            File.ReadAllLines(Path.Combine(this.Folder, "LibraryPackage.sha256")));
-        Assert.Equal(0, Tool.Run("verify-hash-file", this.Folder).Code);
     }
 
     [Theory]
@@ -46,38 +32,37 @@ public class LibraryPackageTests : IDisposable
     [InlineData("LibraryPackage.sha256", null, "is missing")]
     public void VerifyHashFileFailsOnAnyDifference(String file, String content, String why)
     {
-        var path = Path.Combine(this.Folder, file);
-        if (content == null)
+        Assert.Equal(
+            "ca978112ca1bbdcafac231b39a23dc4da786eff8147c4e72b9807785afee48bb  a.txt\n3e23e8160039594a33894f6564e1b1348bbd7a0088d42c4acb73eeaed59c009d  b.txt\n"
+            + "2e7d2c03a9507ae265ecf5b5356885a53393a2029d241394997265a1a25aefc6  sub/c.txt\n",
+            File.ReadAllText(Path.Combine(this.Folder, "LibraryPackage.sha256")));
+        Tool.Run($"verify-hash-file {this.Folder}", 0);
+
+        File.Delete(Path.Combine(this.Folder, file));
+        if (content != null)
         {
-            File.Delete(path);
-        }
-        else
-        {
-            File.WriteAllText(path, content);
+            File.WriteAllText(Path.Combine(this.Folder, file), content);
         }
 
-        var result = Tool.Run("verify-hash-file", this.Folder);
-        Assert.Equal(2, result.Code);
-        Assert.Contains($"{file}' {why}", result.Log);
+        Assert.Contains($"{file}' {why}", Tool.Run($"verify-hash-file {this.Folder}", 2).Log);
     }
 
     [Fact]
     public void VerifyLibraryPackageChecksTheSignature()
     {
         using var key = new RSACryptoServiceProvider(2048);
-        using var otherKey = new RSACryptoServiceProvider(2048);
         this.Sign(key);
-        Assert.Equal(2, Tool.Run("verify-library-package", this.Folder).Code);
+        Tool.Run($"verify-library-package {this.Folder}", 2);
 
         File.WriteAllText(this.KeyFile, key.ToXmlString(false));
-        Assert.Equal(0, Tool.Run("verify-library-package", this.Folder).Code);
+        Tool.Run($"verify-library-package {this.Folder}", 0);
 
-        this.Sign(otherKey);
-        Assert.Equal(2, Tool.Run("verify-library-package", this.Folder).Code);
+        this.Sign(new RSACryptoServiceProvider(2048));
+        Tool.Run($"verify-library-package {this.Folder}", 2);
 
         this.Sign(key);
         File.WriteAllText(Path.Combine(this.Folder, "a.txt"), "changed");
-        Assert.Equal(2, Tool.Run("verify-library-package", this.Folder).Code);
+        Tool.Run($"verify-library-package {this.Folder}", 2);
     }
 
     private void Sign(RSA key)
