@@ -9,8 +9,6 @@ using Microsoft.Win32;
 public static class ApplicationRegistrar
 {
     private const String ProtocolKey = @"Software\Classes\zalbevan";
-    private const Int32 SHCNE_ASSOCCHANGED = 0x08000000;
-    private const UInt32 SHCNF_IDLIST = 0;
 
     public static Boolean Register()
     {
@@ -30,7 +28,7 @@ public static class ApplicationRegistrar
 
     public static Boolean NotifyShell()
     {
-        SHChangeNotify(SHCNE_ASSOCCHANGED, SHCNF_IDLIST, IntPtr.Zero, IntPtr.Zero);
+        SHChangeNotify(0x08000000, 0, IntPtr.Zero, IntPtr.Zero); // SHCNE_ASSOCCHANGED, SHCNF_IDLIST
         return true;
     }
 

@@ -9,11 +9,9 @@ using Zalbevan.NativeService;
 /// <summary>Checks a library package's signed hash file against the library-package signing key.</summary>
 public static class LibraryPackageSignature
 {
-    public const String KeyFileName = "LibraryPackageSigningKey.xml";
-
     public static Boolean Verify(String folder)
     {
-        var keyFile = Path.Combine(InstallerFolder.Path, KeyFileName);
+        var keyFile = Path.Combine(InstallerFolder.Path, "LibraryPackageSigningKey.xml");
         var signatureFile = Path.Combine(folder, LibraryPackageHashFile.SignatureFileName);
         if (!File.Exists(keyFile) || !File.Exists(signatureFile))
         {

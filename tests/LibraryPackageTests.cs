@@ -30,7 +30,7 @@ public class LibraryPackageTests : IDisposable
     [InlineData("b.txt", null, "is missing")]
     [InlineData("new.txt", "added", "is not in the hash file")]
     [InlineData("LibraryPackage.sha256", null, "is missing")]
-    public void VerifyHashFileFailsOnAnyDifference(String file, String content, String why)
+    public void HashFileListsEveryFileAndFailsOnAnyChange(String file, String content, String why)
     {
         Assert.Equal(
             "ca978112ca1bbdcafac231b39a23dc4da786eff8147c4e72b9807785afee48bb  a.txt\n3e23e8160039594a33894f6564e1b1348bbd7a0088d42c4acb73eeaed59c009d  b.txt\n"
@@ -38,10 +38,11 @@ public class LibraryPackageTests : IDisposable
             File.ReadAllText(Path.Combine(this.Folder, "LibraryPackage.sha256")));
         Tool.Run($"verify-hash-file {this.Folder}", 0);
 
-        File.Delete(Path.Combine(this.Folder, file));
+        var path = Path.Combine(this.Folder, file);
+        File.Delete(path);
         if (content != null)
         {
-            File.WriteAllText(Path.Combine(this.Folder, file), content);
+            File.WriteAllText(path, content);
         }
 
         Assert.Contains($"{file}' {why}", Tool.Run($"verify-hash-file {this.Folder}", 2).Log);
@@ -51,23 +52,18 @@ public class LibraryPackageTests : IDisposable
     public void VerifyLibraryPackageChecksTheSignature()
     {
         using var key = new RSACryptoServiceProvider(2048);
-        this.Sign(key);
-        Tool.Run($"verify-library-package {this.Folder}", 2);
-
+        this.SignAndVerify(key, 2);
         File.WriteAllText(this.KeyFile, key.ToXmlString(false));
-        Tool.Run($"verify-library-package {this.Folder}", 0);
-
-        this.Sign(new RSACryptoServiceProvider(2048));
-        Tool.Run($"verify-library-package {this.Folder}", 2);
-
-        this.Sign(key);
+        this.SignAndVerify(key, 0);
+        this.SignAndVerify(new RSACryptoServiceProvider(2048), 2);
         File.WriteAllText(Path.Combine(this.Folder, "a.txt"), "changed");
-        Tool.Run($"verify-library-package {this.Folder}", 2);
+        this.SignAndVerify(key, 2);
     }
 
-    private void Sign(RSA key)
+    private void SignAndVerify(RSA key, Int32 code)
     {
-        var hashFile = File.ReadAllBytes(Path.Combine(this.Folder, "LibraryPackage.sha256"));
-        File.WriteAllBytes(Path.Combine(this.Folder, "LibraryPackage.sha256.sig"), key.SignData(hashFile, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+        var hashFile = Path.Combine(this.Folder, "LibraryPackage.sha256");
+        File.WriteAllBytes(hashFile + ".sig", key.SignData(File.ReadAllBytes(hashFile), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+        Tool.Run($"verify-library-package {this.Folder}", code);
     }
 }
