@@ -6,11 +6,11 @@ namespace Zalbevan.Service.ZalbevanServiceTool
     /// Command-line entry point. The exit codes are 0 on success, 1 for a missing or unknown
     /// command, and 2 when a command runs but fails or throws.
     /// </summary>
-    public class Application
+    public class Application2
     {
         private INativeApi NativeApi { get; }
         
-        public Application(INativeApi nativeApi)
+        public Application2(INativeApi nativeApi)
         {
             this.NativeApi = nativeApi;
         }

@@ -12,7 +12,7 @@ public static class ZalbevanTool
 {
     private const String ServiceName = "ZalbevanService";
 
-    public static Boolean StartService(String arguments)
+    public static Boolean StartService(String arguments = "")
     {
         if (Process.GetProcessesByName(ServiceName).Length > 0)
         {
