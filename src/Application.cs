@@ -15,30 +15,30 @@ public class Application
         Tracer.Trace("ZalbevanServiceTool called with command line");
         Tracer.Trace($"'{Environment.CommandLine}'");
 
-        var startCode = args == null ? 0 : this.Run(args);
+        var returnCode = args == null ? 0 : this.Run(args);
 
-        Tracer.Trace($"Returning {startCode}");
-        return startCode;
+        Tracer.Trace($"Returning {returnCode}");
+        return returnCode;
     }
 
-    private Int32 Run(String[] a)
+    private Int32 Run(String[] args)
     {
         var returnCode = 0;
 
         try
         {
-            if (a.Length == 1)
+            if (args.Length == 1)
             {
-                if (a[0].StartsWithNoCase("zalbevan:"))
+                if (args[0].StartsWithNoCase("zalbevan:"))
                 {
-                    if (!ControlBusClient.ExecuteUrl(a[0]))
+                    if (!ControlBusClient.ExecuteUrl(args[0]))
                     {
                         returnCode = 2;
                     }
                 }
                 else
                 {
-                    switch (a[0].ToLowerInvariant())
+                    switch (args[0].ToLowerInvariant())
                     {
                         case "register":
                             if (!ApplicationRegistrar.Register())
@@ -103,68 +103,68 @@ public class Application
                     }
                 }
             }
-            else if (a.Length == 2)
+            else if (args.Length == 2)
             {
-                switch (a[0].ToLowerInvariant())
+                switch (args[0].ToLowerInvariant())
                 {
                     case "url":
-                        if (!ControlBusClient.ExecuteUrl(a[1]))
+                        if (!ControlBusClient.ExecuteUrl(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "install-library":
-                        if (!ControlBusClient.InstallLibraryPackage(a[1]))
+                        if (!ControlBusClient.InstallLibraryPackage(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "remove-library":
-                        if (!ControlBusClient.UninstallLibraryPackage(a[1]))
+                        if (!ControlBusClient.UninstallLibraryPackage(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "install":
-                        if (!ControlBusClient.InstallPlugin(a[1]))
+                        if (!ControlBusClient.InstallPlugin(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "remove":
-                        if (!ControlBusClient.UninstallPlugin(a[1]))
+                        if (!ControlBusClient.UninstallPlugin(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "create-hash-file":
-                        if (!LibraryPackageHashFile.CreateHashFile(a[1]))
+                        if (!LibraryPackageHashFile.CreateHashFile(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "verify-hash-file":
-                        if (!LibraryPackageHashFile.VerifyHashFile(a[1]))
+                        if (!LibraryPackageHashFile.VerifyHashFile(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "verify-library-package":
-                        if (!LibraryPackageSignature.Verify(a[1]))
+                        if (!LibraryPackageSignature.Verify(args[1]))
                         {
                             returnCode = 2;
                         }
                         break;
 
                     case "developer-mode":
-                        if (!Boolean.TryParse(a[1], out var mode) || !ControlBusClient.SendServiceMessage(c => c.SetDeveloperMode(mode)))
+                        if (!Boolean.TryParse(args[1], out var mode) || !ControlBusClient.SendServiceMessage(c => c.SetDeveloperMode(mode)))
                         {
                             returnCode = 2;
                         }
