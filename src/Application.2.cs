@@ -17,7 +17,7 @@ namespace Zalbevan.Service.ZalbevanServiceTool
 
         public Int32 Execute(String[] args)
         {
-            Tracer.Trace($"ZalbevanServiceTool.Application::Execute()");
+            Tracer.Trace("ZalbevanServiceTool.Application::Execute()");
             Tracer.Trace($"  Command Line: {Environment.CommandLine}");
             
             // A null argument array is treated as a usage error and returns 1. The helper is not

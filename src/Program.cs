@@ -14,7 +14,6 @@ public class Program
 
         var nativeApi = new WindowsNativeApi();
         var application = new Application(nativeApi);
-        var returnCode = application.Execute(args);
-        return returnCode;
+        return application.Execute(args);
     }
 }
